@@ -86,7 +86,7 @@ namespace HeyDaniSetup {
         }
 
         /// <summary>
-        /// Starts a hidden cmd.exe that waits for this process to end, then removes dir (when it
+        /// Starts a hidden cmd.exe that waits a few seconds for this process to end, then removes dir (when it
         /// is not null) and this exe when it is the relaunched copy in the temp folder. Failures
         /// are swallowed; without cmd.exe nothing happens.
         /// </summary>
