@@ -54,8 +54,7 @@ namespace HeyDaniSetup
                 {
                     // If the mutex already exists another uninstaller is running, so this copy
                     // exits without starting a second one.
-                    Mutex m = Mutex.OpenExisting("Local\\HeyDaniStandaloneUninstallerSingleInstance");
-                    using (m) otherInstanceAlive = true;
+                    using (Mutex.OpenExisting("Local\\HeyDaniStandaloneUninstallerSingleInstance")) otherInstanceAlive = true;
                 }
                 catch { }
 
