@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Interop;
-using System.Runtime.InteropServices;
 
 namespace HeyDaniSetup {
     /// <summary>
@@ -937,9 +935,8 @@ namespace HeyDaniSetup {
                     // runs, so the callback redraws its UI without the menu still open, and it
                     // already sees the new language through T.
                     CurrentLang = code;
-                    // Saving happens even when the same language is clicked again. That cannot
-                    // happen here, because the active row is not clickable in any special way but
-                    // does carry this handler too.
+                    // Saving happens even when the active row is clicked again, because it carries
+                    // this handler too.
                     SaveLangPreference();
                     pop.IsOpen = false;
                     if (onSelected != null) onSelected();
