@@ -14,7 +14,7 @@ namespace HeyDaniSetup {
         // The app's name as the texts write it, used for the desktop shortcut and the Start-menu
         // folder.
         private const string AppName = "Hey Dani";
-        // The part of the single-instance mutex name before "Uninstaller".
+        // Named like the single-instance mutex, whose name begins HeyDaniStandalone.
         private const string UninstallRegKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall\HeyDaniStandalone";
 
         /// <summary>
